@@ -1,0 +1,158 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+
+namespace DownloadService
+{
+    public class XunLaiYunModel : HttpBaseModel
+    {
+        private Downloadmode mode;
+
+        public override Downloadmode Dmode => mode;
+
+        public override bool Initialization()
+        {
+            try
+            {
+                String url = null;
+                if (mode == Downloadmode.gvod)
+                {
+                    url = (String)GetGvodUrl(URL);
+                    if(url == null)
+                    {
+                        return false;
+                    }
+                }
+                else
+                {
+                    url = URL;
+                }
+                // The link is URL-encoded so it travels as a single query parameter, even when it
+                // holds its own '?' or '&'.
+                String text = GetText("http://api.vod.xunlei.com/req_get_method_vod?url=" + HttpUtility.UrlEncode(url), null, Encoding.UTF8);
+                var sub = (String)null;
+                Match match = Regex.Match(text, "subtitle_url\":\"([^\"]*)");
+                if (match.Success)
+                {
+                    // One subtitle is fetched per link and shared by every quality variant added
+                    // below.
+                    sub = (String)subtitle.GetSubtitle(match.Groups["1"].Value, Encoding.UTF8);
+                }
+                MatchCollection matches = Regex.Matches(text, "(definition\":.*?playurl\":\"[^\"]*)");
+                if (matches.Count > 0)
+                {
+                    GetList.Clear();
+                    foreach(Match item in matches)
+                    {
+                        String d = null;
+                        Int64 f = 0;
+                        d = (String)(item.Groups["0"].Value);
+                        // A non-numeric capture makes Convert throw, which the outer catch turns
+                        // into a false result.
+                        f = Convert.ToInt64((String)(item.Groups["1"].Value));
+                        GetList.Add(new UDataClass(f, d, sub));
+                    }
+                    // Sorting must come before indexing, so SelectClearList picks by UDataClass
+                    // ordering. An out-of-range index throws and also ends in false.
+                    GetList.Sort();
+                    downloadurl = (String)(GetList[SelectClearList].Url);
+                    // This request follows redirects; ResponseUri then holds the final address,
+                    // which replaces the listed one.
+                    GetContentLength(downloadurl);
+                    if (Response.ResponseUri != null)
+                    {
+                        downloadurl = Response.ResponseUri.ToString();
+                    }
+                    return true;
+                }
+            }
+            catch (Exception)
+            { }
+            finally
+            {
+                // Abort runs on every path, the successful return included, so no response stays
+                // open.
+                Abort();
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Returns null whenever the link lacks both URL= and url= parts, the decode call yields
+        /// null, or no address can be extracted.
+        /// </summary>
+        private static String GetGvodUrl(Object i)
+        {
+            String url = (String)i;
+            Match r = Regex.Match(url, "URL=(.*)url=(.*)");
+            if (!r.Success)
+            {
+                return null;
+            }
+            String t = (String)(r.Groups["1"].Value);
+            String x = HttpBaseModel.GetText("http://api.vod.xunlei.com/common/decode_xlvod?jsonp=parent.vod_decode&userid=0&url=" + t, Encoding.Default);
+            if (x == null)
+            {
+                return null;
+            }
+            r = Regex.Match(x, "URL=(.*?)((&|%.{2}|MD5=|&time))");
+            if (!r.Success)
+            {
+                return null;
+            }
+            String o = (String)(r.Groups["0"].Value);
+            // Without this marker the decoded match is the result. With it, the address is rebuilt
+            // from the encoded part plus the original link's last path segment, leading '/'
+            // included.
+            if (!o.Contains("c3VidGl0bGVkb3dubG9hZA"))
+            {
+                return HttpUtility.UrlDecode(o);
+            }
+            int ad = url.LastIndexOf('/');
+            if (ad == -1)
+            {
+                return null;
+            }
+            return "http://gvodparse.funshion.com/vod/playurl?url=" + t + url.Substring(ad);
+        }
+
+        /// <summary>
+        /// Never returns null: any failure yields an empty string. Referer and user agent are set
+        /// only when supplied.
+        /// </summary>
+        public static String GetText(String url, String R, Encoding edg, String UserAgent = null)
+        {
+            String r = "";
+            HttpWebRequest t = null;
+            HttpWebResponse i = null;
+            Stream o = null;
+            try
+            {
+                {
+                    t = (HttpWebRequest)WebRequest.Create(url);
+                    if (R != null) t.Referer = R;
+                    if (!String.IsNullOrEmpty(UserAgent)) t.UserAgent = UserAgent;
+                    i = (HttpWebResponse)t.GetResponse();
+                    o = i.GetResponseStream();
+                    StreamReader x = new StreamReader(o, edg);
+                    r = x.ReadToEnd();
+                }
+            }
+            catch (Exception)
+            { }
+            finally
+            {
+                if (o != null)
+                    o.Close();
+                if (i != null)
+                    i.Close();
+                if (t != null)
+                    t.Abort();
+            }
+            return r;
+        }
+    }
+}

@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Xml;
+using System.Text.RegularExpressions;
+using System.Net;
+using System.IO;
+
+namespace DownloadService
+{
+    public class JoyModel : HttpBaseModel
+    {
+        public JoyModel(string durl)
+            : base(durl, true)
+        {
+        }
+
+        public override bool Initialization()
+        {
+            try
+            {
+                string html = GetText(URL);
+                System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(html, "'strmedia.xml'(.*?)'rcode'(.*?)'uss2'(.*?)'rurl'");
+
+                if (m.Success)
+                {
+                    var xml = string.Format("http://music.woool.net/bbsplx/flvx2.asp?rcode={0}&uss={1}&rcode2={2}&id={3}",
+                        m.Groups[2].Value, m.Groups[1].Value, m.Groups[3].Value, m.Groups[4].Value);
+
+                    var xmldocument = new XmlDocument();
+                    // With no resolver, the feed's DTDs and external entities are not fetched
+                    // while loading.
+                    xmldocument.XmlResolver = null;
+
+                    xmldocument.Load(xml);
+
+                    var t = xmldocument.GetElementsByTagName("BAT");
+
+
+                    GetList.Clear();
+                    foreach (XmlNode n in t)
+                    {
+                        var bName = n.InnerText;
+                        // Every FLV element in the document is taken for each BAT element, so each
+                        // BAT text becomes a prefix on every segment URL.
+                        var r = xmldocument.GetElementsByTagName("FLV");
+
+                        foreach (XmlNode m2 in r)
+                        {
+                            var udata = new UDataClass(Convert.ToInt64(m2.Attributes["LEN"].Value), bName + m2.InnerText, null);
+
+                            udata.Remark = m2.Attributes["JD"].Value;
+                            this.GetList.Add(udata);
+                        }
+                    }
+
+                    if (GetList.Count > 0)
+                    {
+                        // The list is sorted before SelectClearList indexes it, so the chosen
+                        // quality depends on the sort order, not on the feed order.
+                        GetList.Sort();
+                        downloadurl = GetList[SelectClearList].Url;
+                        GetContentLength(downloadurl);
+
+                        return true;
+                    }
+                }
+            }
+            catch (Exception)
+            { }
+            finally
+            {
+                // Abort runs on success as well as failure, closing whatever the probes opened.
+                Abort();
+            }
+
+            return false;
+        }
+
+        public override Stream GetResponseStream(long from, long to)
+        {
+            Request = WebRequest.Create(downloadurl) as HttpWebRequest;
+
+            // A Range header is only added when resuming, so a start at zero asks for the whole
+            // file.
+            if (from > 0)
+                HttpBaseModel.AddRange(Request, from, 0);
+
+            Response = (HttpWebResponse)Request.GetResponse();
+            return Response.GetResponseStream();
+        }
+
+        public override string GetName()
+        {
+            Match m = System.Text.RegularExpressions.Regex.Match(this.URL, "vid-(.*?).html");
+
+            var Type = "";
+
+            if (m.Success)
+                Type = m.Groups[1].Value;
+
+            Match title = HttpBaseModel.GetTitle(MUri.AbsoluteUri, "Title\">(.*?)</h3>", Encoding.UTF8, null);
+
+            // With no title match, the base class supplies the name.
+            if (title == null || !title.Success)
+                return base.GetName();
+
+            // If the URL has no "vid-" part, Type stays empty and the name ends with a bare dot.
+            return title.Groups[1].Value + "." + Type;
+        }
+    }
+}
