@@ -12,10 +12,20 @@ namespace AnalysisBT
 
 		public Encoding Encoding { get; set; }
 
+		public BString()
+			: this("", Encoding.UTF8)
+		{
+		}
+
 		public BString(string str, Encoding encoding)
 		{
 			this.Value = str;
 			this.Encoding = encoding;
+		}
+
+		public static BString Decode(BinaryReader inputStream)
+		{
+			return Decode(inputStream, Encoding.UTF8);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

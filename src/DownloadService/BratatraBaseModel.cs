@@ -28,7 +28,7 @@ public class BratatraBaseModel : IDownloadModel
 		{
 			GetContentLength(URL);
 			GetList.Clear();
-			GetList.Add(new UDataClass(Length, downloadurl, null));
+			GetList.Insert(new UDataClass(Length, downloadurl, null));
 			GetList.Sort();
 			// Later range streams use the address after redirects. This must be read before Abort
 			// in the finally block clears Response.

@@ -9,6 +9,13 @@ namespace DownloadService
         private static string SectorInfoUrlFormat;
         private static string PlayInfoUrlFormat;
 
+        public FunshionModel(string url)
+            : base(url, true)
+        {
+        }
+
+        public string DownloadTitle { get; set; }
+
         /// <summary>
         /// Fills GetList with the quality choices, then resolves the selected one into downloadurl.
         /// Returns true only when the list is non-empty and a file address was extracted; any
@@ -35,13 +42,13 @@ namespace DownloadService
                 match = Regex.Match(URL, @"qqvod[^<]+");
                 if (match.Success)
                 {
-                    // Every addition to GetList is bracketed by BeginUpdate/EndUpdate, including
+                    // Every addition to GetList is bracketed by Clear/Sort, including
                     // the single-item case.
-                    GetList.BeginUpdate();
+                    GetList.Clear();
                     item = new UDataClass(1L, match.Groups["qqvod"].Value, null);
                     item.Remark = MOqqkZbI656aFTw9lC2rG88.IO7KrUbf4F5;
-                    GetList.Add(item);
-                    GetList.EndUpdate();
+                    GetList.Insert(item);
+                    GetList.Sort();
                 }
                 else
                 {
@@ -77,23 +84,23 @@ namespace DownloadService
                                         // Sectors belonging to another episode are skipped.
                                         continue;
                                     }
-                                    GetList.BeginUpdate();
+                                    GetList.Clear();
                                     match = Regex.Match(sectorText, "");
                                     if (match.Success)
                                     {
                                         firstItem = new UDataClass(1L, match.Groups["sec_name"].Value, null);
                                         firstItem.Remark = "";
-                                        GetList.Add(firstItem);
+                                        GetList.Insert(firstItem);
                                         // The second choice is added only when its value is
                                         // non-empty, so the list may hold one or two entries.
                                         if (!string.IsNullOrEmpty(match.Groups[""].Value))
                                         {
                                             secondItem = new UDataClass(2L, match.Groups[""].Value, null);
                                             secondItem.Remark = MOqqkZbI656aFTw9lC2rG88.d8pVwCaSgJE;
-                                            GetList.Add(secondItem);
+                                            GetList.Insert(secondItem);
                                         }
                                     }
-                                    GetList.EndUpdate();
+                                    GetList.Sort();
                                     break;
                                 }
                             }
@@ -115,15 +122,15 @@ namespace DownloadService
                                         {
                                             continue;
                                         }
-                                        GetList.BeginUpdate();
+                                        GetList.Clear();
                                         match = Regex.Match(sectorText, "");
                                         if (match.Success)
                                         {
                                             item = new UDataClass(1L, match.Groups["qqvod"].Value, null);
                                             item.Remark = MOqqkZbI656aFTw9lC2rG88.IO7KrUbf4F5;
-                                            GetList.Add(item);
+                                            GetList.Insert(item);
                                         }
-                                        GetList.EndUpdate();
+                                        GetList.Sort();
                                         break;
                                     }
                                 }

@@ -96,8 +96,8 @@ namespace DownloadService
                 // The list is rebuilt from scratch so repeated initialization leaves exactly one
                 // entry for the whole file.
                 this.GetList.Clear();
-                this.GetList.Add(new UDataClass(this.length, this.downloadurl, null));
-                this.GetList.Refresh();
+                this.GetList.Insert(new UDataClass(this.length, this.downloadurl, null));
+                this.GetList.Sort();
                 flag = true;
             }
             catch (Exception)

@@ -45,8 +45,8 @@ namespace DownloadService
                         {
                             downloadurl = math.Groups["src"].Value;
                             GetContentLength(downloadurl);
-                            GetList.ResetItems();
-                            GetList.AddItem(new UDataClass(Length, downloadurl, null));
+                            GetList.Clear();
+                            GetList.Insert(new UDataClass(Length, downloadurl, null));
                             // The list entry above keeps the address taken from the page. When the
                             // size request reports a final address, downloadurl is replaced with
                             // that one.

@@ -36,10 +36,9 @@ namespace DownloadService
         qqdl,        //QQ高速下载
         jjhd,
     }
-    public interface IDownloadModel
+    public partial interface IDownloadModel
     {
         Downloadmode Dmode { get; }
-        string SeverName { get; }
 
         string GetName();
         /// <summary>
@@ -66,7 +65,6 @@ namespace DownloadService
         Stream GetResponseStream(long from, long to);
 
         void Abort();
-        void Kill();
 
          /// <summary>
          /// Called with a speed figure as a long while data flows; may be unset.

@@ -4,7 +4,7 @@ namespace DownloadService
     /// Contract a download service exposes so callers can stop it and read the server name without
     /// knowing the concrete model.
     /// </summary>
-    public interface IDownloadModel
+    public partial interface IDownloadModel
     {
         void Kill();
 

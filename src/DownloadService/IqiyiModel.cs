@@ -6,6 +6,11 @@ namespace DownloadService
 {
     public class IqiyiModel : HttpBaseModel
     {
+        public IqiyiModel(string url)
+            : base(url, true)
+        {
+        }
+
         public override bool Initialization()
         {
             string tvId = "";

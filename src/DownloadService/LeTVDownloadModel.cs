@@ -7,6 +7,11 @@ namespace DownloadService
 {
     public class LeTVDownloadModel : HttpBaseModel
     {
+        public LeTVDownloadModel(string url)
+            : base(url, true)
+        {
+        }
+
         #region 基类
         /// <summary>
         /// Returns false on any failure, including exceptions, so the caller only needs to check
@@ -87,7 +92,7 @@ namespace DownloadService
                 var listurl = string.Format("var {0}=([^,;]+)", playonmach.Groups["1"].Value);
                 var listdata = GetText(listurl);
                 var matchs = Regex.Matches(listdata, "nameArr=encode\\(\"([^\"]+)\"");
-                GetList.NEhCOqZOVp();
+                GetList.Clear();
                 foreach (Match match in matchs)
                 {
                     var playinfo = GetText(match.Groups["1"].Value.Replace("\"", ""));
@@ -98,9 +103,9 @@ namespace DownloadService
                     }
                     long playportsize = Convert.ToInt64(match.Groups["size"].Value);
                     var playport = urlmats[0].Groups["url"].Value.Replace("\"", "");
-                    GetList.NCaCqmeepp(new UDataClass(playportsize, playport, null));
+                    GetList.Insert(new UDataClass(playportsize, playport, null));
                 }
-                GetList.d0OCaR9884();
+                GetList.Sort();
                 // -1 means no quality has been chosen yet, so the first entry becomes the default
                 // once the list has entries.
                 if (GetList.Count > 0 && SelectClearList == -1)
@@ -130,12 +135,12 @@ namespace DownloadService
             var listurl = string.Format("var {0}=([^,;]+)", playonmach.Groups["1"].Value);
             var listdata = GetText(listurl);
             var matchs = Regex.Matches(listdata, "nameArr=encode\\(\"([^\"]+)\"");
-            GetList.NEhCOqZOVp();
+            GetList.Clear();
             foreach (Match match in matchs)
             {
-                GetList.NCaCqmeepp(new UDataClass(Convert.ToInt64(match.Groups["size"].Value), match.Groups["1"].Value, null));
+                GetList.Insert(new UDataClass(Convert.ToInt64(match.Groups["size"].Value), match.Groups["1"].Value, null));
             }
-            GetList.d0OCaR9884();
+            GetList.Sort();
             // With no offered files there is nothing to select, so this stops before indexing the
             // list.
             if (GetList.Count <= 0)

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using KTy8hFa201ACYflcI5;
 namespace DownloadService {
 public class LocalModel : IDownloadModel {
 private  Uri uri;
@@ -32,7 +31,7 @@ return uri;}
   public  LocalModel(string url) {
 playList=new PlayList();
 selectedIndex= -1;
-serverName=tEciJ5JeVaV0e3aO3v.q2TWXdjRGa(1634);
+serverName=Obfuscator.Methods.GetString(1634);
 URL=url;
 // Uri parsing throws on malformed input, so a bad path fails here in the constructor.
 uri=new Uri(url);
@@ -44,9 +43,9 @@ try{
 // length of 0.
 FileStream stream=new FileStream(URL,FileMode.OpenOrCreate);
 this.length=stream.Length;
-GetList.NEhCOqZOVp();
-GetList.NCaCqmeepp(new UDataClass(length,URL,null));
-GetList.d0OCaR9884();
+GetList.Clear();
+GetList.Insert(new UDataClass(length,URL,null));
+GetList.Sort();
 stream.Close();
 }catch(Exception){return false;}
 return true;}
@@ -92,7 +91,7 @@ return onSpeed;}
 return serverName;}
 }
   [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-  public  string GetName() { return URL.Substring(URL.LastIndexOf(tEciJ5JeVaV0e3aO3v.q2TWXdjRGa(1642))+1); }
+  public  string GetName() { return URL.Substring(URL.LastIndexOf(Obfuscator.Methods.GetString(1642))+1); }
   [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   public  void Kill() {}
   public string URL {

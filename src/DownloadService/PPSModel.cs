@@ -18,9 +18,9 @@ namespace DownloadService
 				return false;
 			}
 			GetList.Clear();
-			GetList.Add(new UDataClass(1L, "讀取網址失敗!", null));
-			GetList.Add(new UDataClass(2L, "網址格式不正確!", null));
-			GetList.Refresh();
+			GetList.Insert(new UDataClass(1L, "讀取網址失敗!", null));
+			GetList.Insert(new UDataClass(2L, "網址格式不正確!", null));
+			GetList.Sort();
 			try
 			{
 				string text = GetText(string.Format("http://{0}/share/link?{1}", match.Groups["1"].Value, GetList[SelectClearList]), Encoding.UTF8);

@@ -51,9 +51,9 @@ namespace DownloadService
                     {
                         downloadurl = math.Groups["value"].Value;
                         GetContentLength(downloadurl);
-                        GetList.ResetItems();
-                        GetList.AddItem(new UDataClass(Length, downloadurl, null));
-                        GetList.CommitItems();
+                        GetList.Clear();
+                        GetList.Insert(new UDataClass(Length, downloadurl, null));
+                        GetList.Sort();
                         return true;
                     }
                 }

@@ -10,6 +10,10 @@ namespace DownloadService
     /// </summary>
     public class SohuModel : HttpBaseModel
     {
+        public SohuModel(string url)
+            : base(url, true)
+        {
+        }
  
         public override bool Initialization()
         {
@@ -28,9 +32,9 @@ namespace DownloadService
                     {
                         downloadurl = math.Groups["ip"].Value;
                         GetContentLength(downloadurl);
-                        GetList.ResetItems();
-                        GetList.AddItem(new UDataClass(Length, downloadurl, null));
-                        GetList.CommitItems();
+                        GetList.Clear();
+                        GetList.Insert(new UDataClass(Length, downloadurl, null));
+                        GetList.Sort();
                         // An entry is selected only when none is chosen yet. The value -1 means no
                         // selection, and a selection made earlier is kept.
                         if (GetList.Count > 0 && SelectClearList == -1)

@@ -33,13 +33,13 @@ namespace DownloadService
                     xmlDoc.XmlResolver = null;
                     xmlDoc.Load("<root>" + rtn + res);
                     System.Xml.XmlNodeList nodeList = xmlDoc.GetElementsByTagName("jsurlstr");
-                    GetList.InitList();
+                    GetList.Clear();
                     // Each entry's index is its position in document order.
                     for (int i = 0; i < nodeList.Count; i++)
                     {
-                        GetList.SelectAdd(new UDataClass(i, nodeList[i].InnerText, null));
+                        GetList.Insert(new UDataClass(i, nodeList[i].InnerText, null));
                     }
-                    GetList.InitDataSelect();
+                    GetList.Sort();
                     // With no jsurlstr elements the list stays empty and false is returned.
                     if (GetList.Count > 0)
                     {

@@ -26,7 +26,7 @@ namespace DownloadService
                     // or LoadXml throws.
                     xml.LoadXml(string.Format("<?xml version='1.0' encoding='utf-8' ?>{0}", html));
                     XmlNodeList list = xml.GetElementsByTagName("url");
-                    GetList.NEhCOqZOVp();
+                    GetList.Clear();
                     for (int i = 0; i < list.Count; i++)
                     {
                         string url = list[i].InnerText;
@@ -44,14 +44,14 @@ namespace DownloadService
                             // order.
                             UDataClass uData = new UDataClass(i, durl);
                             uData.Remark = "nqNUuaC8lFYYjQG";
-                            GetList.NCaCqmeepp(uData);
+                            GetList.Insert(uData);
                         }
                     }
-                    GetList.d0OCaR9884();
+                    GetList.Sort();
                     if (GetList.Count > 0)
                     {
                         // The first segment sets the address and the length read here.
-                        downloadurl = GetList.SelectClearList(0).Url;
+                        downloadurl = GetList[0].Url;
                         GetContentLength(downloadurl);
                         return true;
                     }

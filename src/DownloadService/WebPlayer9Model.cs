@@ -14,6 +14,11 @@ namespace DownloadService
     {
         private String userId = "1095301";
 
+        public WebPlayer9Model(string url)
+            : base(url)
+        {
+        }
+
         public override bool Initialization()
         {
             try

@@ -11,6 +11,12 @@ namespace DownloadService
     {
         private Downloadmode mode;
 
+        public XunLaiYunModel(string url, Downloadmode mode)
+            : base(url, true)
+        {
+            this.mode = mode;
+        }
+
         public override Downloadmode Dmode => mode;
 
         public override bool Initialization()
@@ -53,7 +59,7 @@ namespace DownloadService
                         // A non-numeric capture makes Convert throw, which the outer catch turns
                         // into a false result.
                         f = Convert.ToInt64((String)(item.Groups["1"].Value));
-                        GetList.Add(new UDataClass(f, d, sub));
+                        GetList.Insert(new UDataClass(f, d, sub));
                     }
                     // Sorting must come before indexing, so SelectClearList picks by UDataClass
                     // ordering. An out-of-range index throws and also ends in false.

@@ -21,9 +21,9 @@ namespace DownloadService
                 {
                     downloadurl = string.Format("http://www.media-relay.example/show_img.php{0}", m.Groups[2].Value);
                     GetContentLength(downloadurl);
-                    GetList.NEhCOqZOVp();
-                    GetList.NCaCqmeepp(new UDataClass(Length, downloadurl));
-                    GetList.d0OCaR9884();
+                    GetList.Clear();
+                    GetList.Insert(new UDataClass(Length, downloadurl));
+                    GetList.Sort();
                     // Response may follow a redirect, so its final address replaces the built
                     // link.
                     if (Response != null)

@@ -51,7 +51,7 @@ namespace DownloadService
                             var udata = new UDataClass(Convert.ToInt64(m2.Attributes["LEN"].Value), bName + m2.InnerText, null);
 
                             udata.Remark = m2.Attributes["JD"].Value;
-                            this.GetList.Add(udata);
+                            this.GetList.Insert(udata);
                         }
                     }
 

@@ -14,6 +14,8 @@ namespace DownloadService.WebDownload
     {
         TcpClient client;
 
+        public static string DefaultUserAgent = "Mozilla/5.0 (Windows NT 6.1; WOW64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/30.0.1599.101 Safari/537.36";
+
         public bool IsHeaders { get; set; }
 
         public string PathAndQuery { get; set; }
