@@ -71,8 +71,10 @@ namespace AnalysisBT
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public virtual void Encode(BinaryWriter writer)
 		{
-			// Null Value is written as zero bytes.
+			// Writes the byte count in this Encoding, a colon, then the bytes, so "spam" becomes
+			// "4:spam"; a null Value is written as "0:".
 			byte[] result = Encoding.GetBytes(Value ?? "");
+			writer.Write((result.Length + ":").ToCharArray());
 			writer.Write(result);
 		}
 

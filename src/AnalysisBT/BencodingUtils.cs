@@ -6,7 +6,7 @@ namespace AnalysisBT
 	{
 		/// <summary>
 		/// Peeks the next character and decodes the value that starts there: 'd' a dictionary,
-		/// 'i' an integer, a digit a string.
+		/// 'l' a list, 'i' an integer, a digit a string.
 		/// </summary>
 		public static IBencodingType DecodeNext(BinaryReader inputStream)
 		{
@@ -15,6 +15,8 @@ namespace AnalysisBT
 			{
 				case 'd':
 					return BDict.Decode(inputStream);
+				case 'l':
+					return BList.Decode(inputStream);
 				case 'i':
 					return BencodedInteger.Decode(inputStream);
 				default:

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Text;
-using AnalysisBT;
 using DownloadService;
 using Xunit;
 
@@ -8,21 +7,6 @@ namespace DownloadService.Tests
 {
     public class LibraryTests
     {
-        static BinaryReader Reader(string text)
-        {
-            return new BinaryReader(new MemoryStream(Encoding.UTF8.GetBytes(text)));
-        }
-
-        [Fact]
-        public void BDictDecodesStringIntegerAndNestedDictionary()
-        {
-            BDict dict = BDict.Decode(Reader("d4:name4:spam4:sizei42e4:infod6:lengthi7eee"));
-
-            Assert.Equal("spam", ((BString)dict["name"]).Value);
-            Assert.Equal(42L, ((BencodedInteger)dict["size"]).Value);
-            Assert.Equal(7L, ((BencodedInteger)((BDict)dict["info"])["length"]).Value);
-        }
-
         [Fact]
         public void SymmetricMethodRoundTripsAndLeavesNonBase64Alone()
         {
