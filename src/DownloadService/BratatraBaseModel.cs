@@ -53,9 +53,8 @@ public class BratatraBaseModel : IDownloadModel
 			Request =(BratatraWebRequest) BratatraWebRequest.Create(nurl); 
 			this.Request.ReadWriteTimeout = 1000;
 			this.Response = (BratatraWebResponse)this.Request.GetResponse(); 	 
-			// Convert.ToInt64 reads the header as a plain number: a missing header gives 0, and
-			// text like "bytes 0-9/10" throws, so Initialization returns false.
-			this.Length = Convert.ToInt64(this.Response.Header["Content-Range"]);
+			// Convert.ToInt64 reads the header as a plain number: a missing header gives 0.
+			this.Length = Convert.ToInt64(this.Response.Header["Content-Length"]);
 	 } 
 	 public  long Length
 	 {get;protected set;}

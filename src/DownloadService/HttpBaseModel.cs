@@ -62,8 +62,8 @@ namespace DownloadService
         }
 
         /// <summary>
-        /// Adds a Range header through the reflected method. A "to" of zero means open-ended, so
-        /// from=500,to=0 asks for bytes from 500 to the end.
+        /// Adds a Range header through HttpWebRequest's own non-public AddRange("bytes", from, to).
+        /// A "to" of zero means open-ended, so from=500,to=0 asks for bytes from 500 to the end.
         /// </summary>
         public static void AddRange(HttpWebRequest Request, long from, long to)
         {
@@ -74,7 +74,7 @@ namespace DownloadService
             }
             if (MInfo != null)
             {
-                MInfo.Invoke(Request, new object[] { "AddRange", from.ToString(), t });
+                MInfo.Invoke(Request, new object[] { "bytes", from.ToString(), t });
             }
         }
 
@@ -293,10 +293,9 @@ namespace DownloadService
 
         static HttpBaseModel()
         {
-            // Looked up once by reflection because the public header API rejects a Range header
-            // built from strings; if the lookup finds nothing, MInfo stays null and AddRange
-            // silently sends no Range.
-            MInfo = typeof(WebHeaderCollection).GetMethod("ChangeInternal", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.InvokeMethod);
+            // Looked up once by reflection because the public AddRange overloads take numbers, and
+            // an open end is passed here as an empty string.
+            MInfo = typeof(HttpWebRequest).GetMethod("AddRange", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.InvokeMethod, null, new Type[] { typeof(string), typeof(string), typeof(string) }, null);
         }
 
         public virtual string GetName()

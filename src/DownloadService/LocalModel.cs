@@ -60,10 +60,6 @@ Stream stream=new FileStream(URL,FileMode.OpenOrCreate);
 // Seek is relative to the current position, which is 0 on a new handle, so this lands at offset
 // from.
 stream.Seek(from,SeekOrigin.Current);
-if(to<=0L){return stream;}
-// SetLength changes the file itself, not just the view. With to = 500 on a 1000-byte file, the
-// file is truncated to 500 bytes; a larger value grows it.
-stream.SetLength(to);
 return stream;}
   [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   public  void Abort() {}

@@ -16,8 +16,7 @@ namespace DownloadService
 
 		public override bool Initialization()
 		{
-			// Always reports failure, so Length and GetList are never filled by this model.
-			return false; 
+			return base.Initialization(); 
 		} 
 		//读取数据流 
 		public override Stream GetResponseStream(long from, long to)

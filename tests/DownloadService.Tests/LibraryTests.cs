@@ -31,6 +31,8 @@ namespace DownloadService.Tests
             Assert.Equal(1, model.GetList.Count);
             using (StreamReader reader = new StreamReader(model.GetResponseStream(4, 0)))
                 Assert.Equal("456789", reader.ReadToEnd());
+            model.GetResponseStream(0, 5).Close();
+            Assert.Equal(10L, new FileInfo(path).Length);
             File.Delete(path);
         }
     }

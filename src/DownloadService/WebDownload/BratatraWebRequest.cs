@@ -38,9 +38,9 @@ namespace DownloadService.WebDownload
                     this._Referer = null;
                     return;
                 }
-                // The stored value is the given text wrapped with a leading "^\\+" and a trailing
-                // CRLF, so the getter never returns what was set. Null or empty clears the header.
-                this._Referer = string.Concat(@"^\\+", value, "\r\n");
+                // The stored value is the whole header line, "Referer: " then the value and CRLF,
+                // so the getter never returns what was set. Null or empty clears the header.
+                this._Referer = string.Concat("Referer: ", value, "\r\n");
             }
         }
         public string UserAgent
@@ -53,7 +53,7 @@ namespace DownloadService.WebDownload
                     this._UserAgent = null;
                     return;
                 }
-                this._UserAgent = string.Concat(@"^\\+", value, "\r\n");
+                this._UserAgent = string.Concat("User-Agent: ", value, "\r\n");
             }
         }
         public int ReadWriteTimeout { get; set; }
