@@ -54,7 +54,7 @@ namespace DownloadService
             string name = null;
             // A null result falls back to the name captured by the callback, which is the page
             // title text up to the first underscore.
-            var title = GetTitle(MUri.AbsoluteUri, "<title>[\\S]+(?= - LeTV)", Encoding.UTF8, text =>
+            var title = GetTitle(MUri.AbsoluteUri, "<title>(?<title>[\\S]+)(?= - LeTV)", Encoding.UTF8, text =>
             {
                 var match = Regex.Match(text, "<title>(?<title>[^<]+)</title>");
                 if (match.Success)
@@ -133,8 +133,8 @@ namespace DownloadService
                 return null;
             }
             var listurl = string.Format("var {0}=([^,;]+)", playonmach.Groups["1"].Value);
-            var listdata = GetText(listurl);
-            var matchs = Regex.Matches(listdata, "nameArr=encode\\(\"([^\"]+)\"");
+            var listdata = GetText(Regex.Match(playerdata, listurl).Groups[1].Value);
+            var matchs = Regex.Matches(listdata, "nameArr=encode\\(\"([^\"]+)\",(?<size>\\d+)");
             GetList.Clear();
             foreach (Match match in matchs)
             {
@@ -149,7 +149,7 @@ namespace DownloadService
             }
             // Stray quotes are stripped from the stored entry before it is fetched.
             var playdata = GetText(GetList[SelectClearList].Url.Replace("\"", ""));
-            var urlmatch = Regex.Match(playdata, "http:[^\"]+");
+            var urlmatch = Regex.Match(playdata, "(?<url>http:[^\"]+)");
             if (!urlmatch.Success)
             {
                 return null;

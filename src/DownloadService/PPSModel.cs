@@ -23,7 +23,7 @@ namespace DownloadService
 			GetList.Sort();
 			try
 			{
-				string text = GetText(string.Format("http://{0}/share/link?{1}", match.Groups["1"].Value, GetList[SelectClearList]), Encoding.UTF8);
+				string text = GetText(string.Format("http://{0}/share/link?{1}", match.Groups["1"].Value, match.Groups["2"].Value), Encoding.UTF8);
 				match = Regex.Match(text, "f=(?:(\\d+)_)?(.+)http://wdl.pps.tv/g/(?:((\\d+)[^/]*)/)?.+");
 				if (!match.Success)
 				{

@@ -31,7 +31,7 @@ namespace DownloadService
                     System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
                     // A null resolver stops the loaded XML from fetching external resources.
                     xmlDoc.XmlResolver = null;
-                    xmlDoc.Load("<root>" + rtn + res);
+                    xmlDoc.LoadXml("<root>" + rtn + res + "</root>");
                     System.Xml.XmlNodeList nodeList = xmlDoc.GetElementsByTagName("jsurlstr");
                     GetList.Clear();
                     // Each entry's index is its position in document order.

@@ -12,9 +12,8 @@ namespace DownloadService
         {
             try
             {
-                // The lazy empty group always matches empty, so only the prefix is checked and the
-                // whole match is fetched.
-                Match m = Regex.Match(URL, "http://www.wasu.cn/Play/show/id/(.*?)");
+                // The group takes the rest of the address, so the whole match is the page fetched.
+                Match m = Regex.Match(URL, "http://www.wasu.cn/Play/show/id/(.*)");
                 if (m.Success)
                 {
                     string html = GetText(m.Groups[0].Value);
@@ -30,9 +29,9 @@ namespace DownloadService
                     for (int i = 0; i < list.Count; i++)
                     {
                         string url = list[i].InnerText;
-                        // Each url text is Base64 encoded before wrapping, which keeps its
-                        // characters from breaking the second parse.
-                        url = Convert.ToBase64String(Encoding.Default.GetBytes(url));
+                        // Each url text is Base64, decoded before wrapping so the second parse
+                        // reads the address.
+                        url = Encoding.Default.GetString(Convert.FromBase64String(url));
                         XmlDocument urlXml = new XmlDocument();
                         urlXml.XmlResolver = null;
                         urlXml.LoadXml(string.Format("<?xml version='1.0' encoding='utf-8' ?><url>{0}</url>", url));

@@ -47,7 +47,7 @@ namespace DownloadService
                     // below.
                     sub = (String)subtitle.GetSubtitle(match.Groups["1"].Value, Encoding.UTF8);
                 }
-                MatchCollection matches = Regex.Matches(text, "(definition\":.*?playurl\":\"[^\"]*)");
+                MatchCollection matches = Regex.Matches(text, "definition\":(\\d+).*?playurl\":\"([^\"]*)");
                 if (matches.Count > 0)
                 {
                     GetList.Clear();
@@ -55,7 +55,7 @@ namespace DownloadService
                     {
                         String d = null;
                         Int64 f = 0;
-                        d = (String)(item.Groups["0"].Value);
+                        d = (String)(item.Groups["2"].Value);
                         // A non-numeric capture makes Convert throw, which the outer catch turns
                         // into a false result.
                         f = Convert.ToInt64((String)(item.Groups["1"].Value));
@@ -109,7 +109,7 @@ namespace DownloadService
             {
                 return null;
             }
-            String o = (String)(r.Groups["0"].Value);
+            String o = (String)(r.Groups["1"].Value);
             // Without this marker the decoded match is the result. With it, the address is rebuilt
             // from the encoded part plus the original link's last path segment, leading '/'
             // included.

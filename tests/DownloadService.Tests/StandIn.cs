@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using SiteStandIn;
 
@@ -37,6 +39,15 @@ namespace DownloadService.Tests
         public static byte[] Bytes(string name, long from, long to)
         {
             return Bytes(name).Skip((int)from).Take((int)(to - from + 1)).ToArray();
+        }
+
+        public static int FreePort()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            return port;
         }
 
         public static byte[] ReadAll(Stream stream)

@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using Xunit;
 
 namespace DownloadService.Tests
@@ -53,10 +51,7 @@ namespace DownloadService.Tests
         public void UnknownFileOrDeadPortFailsInitialization()
         {
             StandIn.Bytes("clip.mp4");
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            int port = StandIn.FreePort();
 
             Assert.False(new HttpBaseModel("http://127.0.0.1/media/missing.mp4").Initialization());
             Assert.False(new BratatraBaseModel("http://127.0.0.1:" + port + "/media/clip.mp4").Initialization());
