@@ -53,6 +53,9 @@ namespace SiteStandIn
         public static SiteServer Start(string folder)
         {
             MapHosts("/etc/hosts");
+            // The listener's own reads run on the thread pool; a pool kept small while callers
+            // block on their requests would hold a reply back past the models' one-second timeouts.
+            ThreadPool.SetMinThreads(Math.Max(Environment.ProcessorCount, 32), Math.Max(Environment.ProcessorCount, 32));
             SiteServer server = new SiteServer(folder);
             server.listener.Prefixes.Add("http://127.0.0.1:80/");
             foreach (string host in Hosts)
@@ -82,8 +85,8 @@ namespace SiteStandIn
             while (listener.IsListening)
             {
                 HttpListenerContext context = listener.GetContext();
-                // Each request on its own, so a client that hangs up early harms no other.
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
+                // Each request on its own thread, so a client that hangs up early harms no other.
+                new Thread(() => Handle(context)) { IsBackground = true }.Start();
             }
         }
 
