@@ -39,7 +39,7 @@ namespace DownloadService
             {
                 // The address itself is tried first; when it matches, a single choice is added and
                 // the page is never fetched.
-                match = Regex.Match(URL, @"qqvod[^<]+");
+                match = Regex.Match(URL, @"(?<qqvod>qqvod[^<]+)");
                 if (match.Success)
                 {
                     // Every addition to GetList is bracketed by Clear/Sort, including
@@ -75,7 +75,7 @@ namespace DownloadService
                                 input = match.Groups[1].Value;
                                 // Only the first sector whose value equals ed2k is used; the break
                                 // stops after it, so later matching sectors never add duplicates.
-                                foreach (Match sector in Regex.Matches(input, @"\{(.+?)\}"))
+                                foreach (Match sector in Regex.Matches(input, @"\{(?<sector_item>.+?)\}"))
                                 {
                                     sectorText = sector.Groups["sector_item"].Value;
                                     match = Regex.Match(sectorText, "");
@@ -113,7 +113,7 @@ namespace DownloadService
                                 if (match.Success)
                                 {
                                     input = match.Groups[1].Value;
-                                    sectors = Regex.Matches(input, @"\{(.+?)\}");
+                                    sectors = Regex.Matches(input, @"\{(?<sector_item>.+?)\}");
                                     foreach (Match sector in sectors)
                                     {
                                         sectorText = sector.Groups["sector_item"].Value;
@@ -154,7 +154,7 @@ namespace DownloadService
                     match = Regex.Match(playInfo, @"url""\s*:\s*""(?<url>[^,]+)"",");
                     if (match.Success)
                     {
-                        urlMatch = Regex.Match(match.Groups["url"].Value, @"[^\""]");
+                        urlMatch = Regex.Match(match.Groups["url"].Value, @"[^\""]+");
                         if (urlMatch.Success)
                         {
                             downloadurl = urlMatch.Groups[0].Value.Replace(MOqqkZbI656aFTw9lC2rG88.Of9uQukFp, MOqqkZbI656aFTw9lC2rG88.c5LS942trd);

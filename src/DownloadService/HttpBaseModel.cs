@@ -171,7 +171,7 @@ namespace DownloadService
 
         /// <summary>
         /// Same as GetText(url) but decodes with the given encoding; a multi-byte character split
-        /// across two 1024-byte reads may decode wrongly.
+        /// across two 1024-byte reads is kept whole by the decoder.
         /// </summary>
         public static string GetText(string url, Encoding edg)
         {
@@ -189,9 +189,11 @@ namespace DownloadService
                 int count = 0;
                 StringBuilder builder = new StringBuilder();
                 byte[] bytes = new byte[0x400];
+                Decoder decoder = edg.GetDecoder();
+                char[] chars = new char[edg.GetMaxCharCount(bytes.Length)];
                 while ((count = responseStream.Read(bytes, 0, bytes.Length)) > 0)
                 {
-                    builder.Append(edg.GetString(bytes, 0, count));
+                    builder.Append(chars, 0, decoder.GetChars(bytes, 0, count, chars, 0));
                 }
                 str = builder.ToString();
                 return str;
@@ -236,9 +238,11 @@ namespace DownloadService
                 int count = 0;
                 StringBuilder builder = new StringBuilder();
                 byte[] bytes = new byte[0x400];
+                Decoder decoder = eng.GetDecoder();
+                char[] chars = new char[eng.GetMaxCharCount(bytes.Length)];
                 while ((count = responseStream.Read(bytes, 0, bytes.Length)) > 0)
                 {
-                    builder.Append(eng.GetString(bytes, 0, count));
+                    builder.Append(chars, 0, decoder.GetChars(bytes, 0, count, chars, 0));
                     Match match = Regex.Match(builder.ToString(), regex);
                     if (match.Success)
                     {

@@ -46,8 +46,8 @@ namespace DownloadService
                 {
                     return false;
                 }
-                // The capture is greedy, so it runs to the last quote-comma pair in the response.
-                match = Regex.Match(r, @"""mp4"":""(.+)"",");
+                // The capture stops at the closing quote, so later fields are not taken in.
+                match = Regex.Match(r, @"""mp4"":""([^""]+)"",");
                 if (!match.Success)
                 {
                     return false;

@@ -90,13 +90,13 @@ namespace DownloadService
             if (playonmach.Success)
             {
                 var listurl = string.Format("var {0}=([^,;]+)", playonmach.Groups["1"].Value);
-                var listdata = GetText(listurl);
-                var matchs = Regex.Matches(listdata, "nameArr=encode\\(\"([^\"]+)\"");
+                var listdata = GetText(Regex.Match(playerdata, listurl).Groups[1].Value);
+                var matchs = Regex.Matches(listdata, "nameArr=encode\\(\"([^\"]+)\",(?<size>\\d+)");
                 GetList.Clear();
                 foreach (Match match in matchs)
                 {
                     var playinfo = GetText(match.Groups["1"].Value.Replace("\"", ""));
-                    var urlmats = Regex.Matches(playinfo, "http:[^\"]+");
+                    var urlmats = Regex.Matches(playinfo, "(?<url>http:[^\"]+)");
                     if (urlmats.Count <= 0)
                     {
                         continue;

@@ -48,6 +48,10 @@ namespace DownloadService
 				GetContentLength(downloadurl);
 				return true;
 			}
+			catch (System.Exception)
+			{
+				return false;
+			}
 			finally
 			{
 				// Runs on every exit, including the early false returns, so the connection is

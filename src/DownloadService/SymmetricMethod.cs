@@ -85,7 +85,8 @@ namespace DownloadService
     }
     public void Dispose()
     {
-      GC.SuppressFinalize(true);
+      mCSP.Dispose();
+      GC.SuppressFinalize(this);
     }
   }
 }

@@ -61,9 +61,9 @@ namespace DownloadService
         }
         public override Stream GetResponseStream(long from, long to)
         {
-            // downloadurl is used as a format string with the start offset as {0}; the range
-            // header below still starts at 0.
-            Request = (WebDownload.BratatraWebRequest)WebDownload.BratatraWebRequest.Create(string.Format(downloadurl.Trim(), from));
+            // The address before the '|' referer suffix is used as a format string with the start
+            // offset as {0}; the range header below still starts at 0.
+            Request = (WebDownload.BratatraWebRequest)WebDownload.BratatraWebRequest.Create(string.Format(downloadurl.Split('|')[0].Trim(), from));
            
             Request.Method = "GET";
             Request.Accept = "*/*";

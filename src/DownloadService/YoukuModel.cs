@@ -14,9 +14,9 @@ namespace DownloadService
             try
             {
                 string html = GetText(URL);
-                // Group 2 is the flv path; an optional host prefix in group 1 is dropped so both
-                // hosts map to one form.
-                Match m = Regex.Match(html, "(http://www.media-relay.example/show_img.php|http://other.cdn-youku.com/play/FileTools/index.php)?(.*?\\.flv)");
+                // Group 2 is the flv path; the host prefix in group 1 must be there and is dropped
+                // so both hosts map to one form.
+                Match m = Regex.Match(html, "(http://www.media-relay.example/show_img.php|http://other.cdn-youku.com/play/FileTools/index.php)(.*?\\.flv)");
                 if (m.Success)
                 {
                     downloadurl = string.Format("http://www.media-relay.example/show_img.php{0}", m.Groups[2].Value);

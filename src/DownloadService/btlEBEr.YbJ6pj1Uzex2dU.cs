@@ -26,7 +26,7 @@ namespace DownloadService
                 if (m.Success)
                 {
                     var xml = string.Format("http://music.woool.net/bbsplx/flvx2.asp?rcode={0}&uss={1}&rcode2={2}&id={3}",
-                        m.Groups[2].Value, m.Groups[1].Value, m.Groups[3].Value, m.Groups[4].Value);
+                        m.Groups[2].Value, m.Groups[1].Value, m.Groups[3].Value, Regex.Match(URL, "vid-(.*?).html").Groups[1].Value);
 
                     var xmldocument = new XmlDocument();
                     // With no resolver, the feed's DTDs and external entities are not fetched

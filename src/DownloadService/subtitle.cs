@@ -21,8 +21,7 @@ namespace DownloadService
         }
         public static string GetSubtitle(string url, Encoding _Encoding)
         {
-            // No separator is added, so the hash name is appended straight onto the folder path.
-            string path = SubtitlePath + SymmetricMethod.UserMd5(url) + ".txt";
+            string path = Path.Combine(SubtitlePath, SymmetricMethod.UserMd5(url) + ".txt");
             // A file already present is returned without a request, so each address is fetched
             // once.
             if (File.Exists(path)) return path;
@@ -47,7 +46,8 @@ namespace DownloadService
                 }
                 return path;
             }
-            catch (Exception) { }
+            // A file cut short by a failed read or write is removed, so it is not cached.
+            catch (Exception) { File.Delete(path); }
             finally
             {
                 if (streamReader != null) streamReader.Close();
@@ -55,7 +55,7 @@ namespace DownloadService
                 if (myResp != null) myResp.Close();
                 if (myReq != null) myReq.Abort();
             }
-            // Null on any failure, including a write error that may leave a partial file.
+            // Null on any failure.
             return null;
         }
     }

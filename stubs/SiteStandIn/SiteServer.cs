@@ -179,7 +179,7 @@ namespace SiteStandIn
                 case "cache.video.qiyi.com":
                     m = Regex.Match(path, @"^/jp/vi/(\d+)/v(\d+)/$");
                     if (!m.Success || m.Groups[1].Value != m.Groups[2].Value || (video = Video(m.Groups[1].Value)) == null) return null;
-                    return string.Format("{0}({{\"tvid\":{1},\"mp4\":\"http://cache.video.qiyi.com/media/{2}\",\"size\":{3}}})", query["callback"], m.Groups[1].Value, video.Name, video.Length);
+                    return string.Format("{0}({{\"tvid\":{1},\"mp4\":\"http://cache.video.qiyi.com/media/{2}\",\"size\":{3},\"vid\":\"v{1}\",\"title\":\"{4}\"}})", query["callback"], m.Groups[1].Value, video.Name, video.Length, Stem(video));
                 case "v.qq.com":
                     m = Regex.Match(path, @"^/cover/(\d+)\.html$");
                     if (!m.Success || (video = Video(m.Groups[1].Value)) == null) return null;
@@ -218,13 +218,13 @@ namespace SiteStandIn
                 case "v.youku.com":
                     m = Regex.Match(path, @"^/v_show/id_(\d+)\.html$");
                     if (!m.Success || (video = Video(m.Groups[1].Value)) == null) return null;
-                    return "<html>\n" + (video.Extension == ".flv" ? "http://other.cdn-youku.com/play/FileTools/index.php?f=" + video.Name + "\n" : "") + "</html>\n";
+                    return "<html><a href=\"" + (video.Extension == ".flv" ? "http://other.cdn-youku.com/play/FileTools/index.php?f=" + video.Name : "") + "\">play</a></html>\n";
                 case "www.joy.cn":
                     m = Regex.Match(path, @"^/vid-(\d+)\.html$");
                     if (!m.Success || (video = Video(m.Groups[1].Value)) == null) return null;
                     return string.Format("<html><script>play('strmedia.xml'u{0}'rcode'{0}'uss2'r{0}'rurl');</script>\n<h3 class=\"Title\">{1}</h3></html>\n", m.Groups[1].Value, Stem(video));
                 case "music.woool.net":
-                    if (path != "/bbsplx/flvx2.asp" || (video = Video(query["rcode"])) == null) return null;
+                    if (path != "/bbsplx/flvx2.asp" || query["id"] != query["rcode"] || (video = Video(query["rcode"])) == null) return null;
                     return string.Format("<media><BAT>http://music.woool.net/media/</BAT><FLV LEN=\"{0}\" JD=\"1\">{1}</FLV></media>", video.Length, video.Name);
                 case "www.tianlong.example":
                     m = Regex.Match(path, @"^/play/(\d+)\.html$");

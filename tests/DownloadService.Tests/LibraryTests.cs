@@ -20,6 +20,17 @@ namespace DownloadService.Tests
         }
 
         [Fact]
+        public void SubtitleCutOffMidwayIsNotCached()
+        {
+            string address = StandIn.Replies("HTTP/1.1 200 OK\r\nContent-Length: 100\r\n\r\n1\n00:00", "HTTP/1.1 200 OK\r\nContent-Length: 5\r\n\r\nHello");
+
+            Assert.Null(subtitle.GetSubtitle(address, Encoding.UTF8));
+            string path = subtitle.GetSubtitle(address, Encoding.UTF8);
+            Assert.Equal("Hello", File.ReadAllText(path));
+            File.Delete(path);
+        }
+
+        [Fact]
         public void LocalModelReportsTheFileAndReadsFromAnOffset()
         {
             string path = Path.GetTempFileName();

@@ -55,6 +55,18 @@ namespace DownloadService.Tests
         }
 
         [Fact]
+        public void PageTextKeepsCharactersSplitAcrossReads()
+        {
+            string title = new string('下', 1000);
+            string page = "<title>" + title + "_全集_爱奇艺</title>";
+            string reply = "HTTP/1.1 200 OK\r\nContent-Length: " + Encoding.UTF8.GetByteCount(page) + "\r\n\r\n" + page;
+            string address = StandIn.Replies(reply, reply);
+
+            Assert.Equal(page, HttpBaseModel.GetText(address, Encoding.UTF8));
+            Assert.Equal(title, new IqiyiModel(address).GetName());
+        }
+
+        [Fact]
         public void PagesWithoutWhatTheModelNeedsFailInitialization()
         {
             StandIn.Bytes("clip.mp4");
@@ -75,6 +87,7 @@ namespace DownloadService.Tests
             Assert.False(new XunLaiYunModel("gvod://xl/url=clip.mp4", Downloadmode.gvod).Initialization());
             Assert.False(new WasuModel("http://www.wasu.cn/Play/list/1").Initialization());
             Assert.False(new PPSModel("ftp://v.pps.tv/play_1.html").Initialization());
+            Assert.False(new PPSModel("http://v.pps.tv/play_9.html").Initialization());
             page.Stop();
         }
     }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using SiteStandIn;
 
 namespace DownloadService.Tests
@@ -48,6 +49,33 @@ namespace DownloadService.Tests
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
             return port;
+        }
+
+        /// <summary>
+        /// Answers each raw HTTP reply on a connection of its own, in order, after reading the
+        /// request's headers; returns the address to ask, on a free port.
+        /// </summary>
+        public static string Replies(params string[] replies)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() =>
+            {
+                foreach (string reply in replies)
+                    using (TcpClient client = listener.AcceptTcpClient())
+                    {
+                        NetworkStream stream = client.GetStream();
+                        string request = "";
+                        byte[] buffer = new byte[4096];
+                        int read;
+                        while (!request.Contains("\r\n\r\n") && (read = stream.Read(buffer, 0, buffer.Length)) > 0)
+                            request += Encoding.ASCII.GetString(buffer, 0, read);
+                        byte[] bytes = Encoding.UTF8.GetBytes(reply);
+                        stream.Write(bytes, 0, bytes.Length);
+                    }
+                listener.Stop();
+            }) { IsBackground = true }.Start();
+            return "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/" + Guid.NewGuid().ToString("N");
         }
 
         public static byte[] ReadAll(Stream stream)

@@ -45,6 +45,10 @@ namespace DownloadService.Tests
             Assert.Equal(file.Length, model.Length);
             Assert.Equal(StandIn.Bytes("clip.mp4", 700, 700 + 2047), StandIn.ReadAll(model.GetResponseStream(700, 2047)));
             model.Abort();
+            WebPlayer9Model plain = new WebPlayer9Model("http://127.0.0.1/media/clip.mp4");
+            Assert.True(plain.Initialization());
+            Assert.Equal(StandIn.Bytes("clip.mp4", 0, 99), StandIn.ReadAll(plain.GetResponseStream(0, 99)));
+            plain.Abort();
         }
 
         [Fact]
