@@ -1,7 +1,5 @@
 using System.IO;
-using System.Net;
 using System.Text;
-using System.Threading;
 using Xunit;
 
 namespace DownloadService.Tests
@@ -70,25 +68,15 @@ namespace DownloadService.Tests
         public void PagesWithoutWhatTheModelNeedsFailInitialization()
         {
             StandIn.Bytes("clip.mp4");
-            HttpListener page = new HttpListener();
-            int port = StandIn.FreePort();
-            page.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            page.Start();
-            ThreadPool.QueueUserWorkItem(_ =>
-            {
-                HttpListenerContext context = page.GetContext();
-                byte[] body = Encoding.UTF8.GetBytes("<script>var info = {\"tvId\":1};</script>");
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            });
+            string page = "<script>var info = {\"tvId\":1};</script>";
+            string address = StandIn.Replies("HTTP/1.1 200 OK\r\nContent-Length: " + page.Length + "\r\n\r\n" + page);
 
-            Assert.False(new IqiyiModel("http://127.0.0.1:" + port + "/v_1.html").Initialization());
+            Assert.False(new IqiyiModel(address).Initialization());
             Assert.False(new LeTVDownloadModel("http://www.iqiyi.com/v_1.html").Initialization());
             Assert.False(new XunLaiYunModel("gvod://xl/url=clip.mp4", Downloadmode.gvod).Initialization());
             Assert.False(new WasuModel("http://www.wasu.cn/Play/list/1").Initialization());
             Assert.False(new PPSModel("ftp://v.pps.tv/play_1.html").Initialization());
             Assert.False(new PPSModel("http://v.pps.tv/play_9.html").Initialization());
-            page.Stop();
         }
     }
 }
