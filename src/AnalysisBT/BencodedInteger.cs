@@ -54,16 +54,16 @@ namespace AnalysisBT
 		{
 			// Consumes the leading 'i' marker without checking it.
 			inputStream.Read();
-			string length = "";
+			string digits = "";
 			char c;
 			// Collects characters up to the closing 'e', so "i-42e" yields -42. Empty or
 			// non-numeric text makes long.Parse throw.
 			while ((c = inputStream.ReadChar()) != 'e')
-				length += c;
+				digits += c;
 			
 			BencodedInteger ret = new BencodedInteger();
 			
-			ret.Value = long.Parse(length);
+			ret.Value = long.Parse(digits);
 			return ret;
 		}
 

@@ -109,9 +109,9 @@ public class BratatraBaseModel : IDownloadModel
 	{ get; protected set; }
 	 public virtual string GetName()
 	 {
-		 string[] tmo = this.URL.Split('|');
-		 string an = tmo[0].Substring(tmo[0].LastIndexOf("/") + 1);
-		 return Newname(an);
+		 string[] parts = this.URL.Split('|');
+		 string fileName = parts[0].Substring(parts[0].LastIndexOf("/") + 1);
+		 return Newname(fileName);
 	 }
 	 public static string Newname(string name)
 	 {

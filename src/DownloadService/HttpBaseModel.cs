@@ -13,7 +13,7 @@ namespace DownloadService
     /// </summary>
     public class HttpBaseModel : IDownloadModel
     {
-        private static MethodInfo MInfo;
+        private static MethodInfo addRangeMethod;
         protected string downloadurl;
         protected HttpWebRequest Request;
         protected HttpWebResponse Response;
@@ -72,9 +72,9 @@ namespace DownloadService
             {
                 t = to.ToString();
             }
-            if (MInfo != null)
+            if (addRangeMethod != null)
             {
-                MInfo.Invoke(Request, new object[] { "bytes", from.ToString(), t });
+                addRangeMethod.Invoke(Request, new object[] { "bytes", from.ToString(), t });
             }
         }
 
@@ -299,7 +299,7 @@ namespace DownloadService
         {
             // Looked up once by reflection because the public AddRange overloads take numbers, and
             // an open end is passed here as an empty string.
-            MInfo = typeof(HttpWebRequest).GetMethod("AddRange", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.InvokeMethod, null, new Type[] { typeof(string), typeof(string), typeof(string) }, null);
+            addRangeMethod = typeof(HttpWebRequest).GetMethod("AddRange", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.InvokeMethod, null, new Type[] { typeof(string), typeof(string), typeof(string) }, null);
         }
 
         public virtual string GetName()

@@ -26,24 +26,24 @@ namespace DownloadService
                 string source = HttpBaseModel.GetText(URL, Encoding.Default);
                 // The page title must be found first, because its text becomes the play page id in
                 // the address built below.
-                Match math = Regex.Match(source, "document.title='(?<name>[^']+)'");
-                if (math.Success)
+                Match match = Regex.Match(source, "document.title='(?<name>[^']+)'");
+                if (match.Success)
                 {
-                    string name = math.Groups["name"].Value;
+                    string name = match.Groups["name"].Value;
                     // Only the mid group is used. The class and fid groups must match for the
                     // address to be accepted, but their values are ignored.
-                    math = Regex.Match(source, "/v/(?<class>\\d+)/(?<mid>\\d+)/f/(?<fid>\\d+).html");
-                    if (math.Success)
+                    match = Regex.Match(source, "/v/(?<class>\\d+)/(?<mid>\\d+)/f/(?<fid>\\d+).html");
+                    if (match.Success)
                     {
-                        string mid = math.Groups["mid"].Value;
+                        string mid = match.Groups["mid"].Value;
                         // With the page title "424" and mid "91083", this builds the
                         // play/too/424.html?mid=91083 address shown in the comment above.
                         string url = string.Format("http://v.hunantv.com/play/too/{0}.html?mid={1}&reload&src=&src_url=&rand_from=&use_orange=&extra=", name, mid);
                         source = HttpBaseModel.GetText(url, Encoding.Default);
-                        math = Regex.Match(source, "source:\"(?<src>[^\"]+)\"");
-                        if (math.Success)
+                        match = Regex.Match(source, "source:\"(?<src>[^\"]+)\"");
+                        if (match.Success)
                         {
-                            downloadurl = math.Groups["src"].Value;
+                            downloadurl = match.Groups["src"].Value;
                             GetContentLength(downloadurl);
                             GetList.Clear();
                             GetList.Insert(new UDataClass(Length, downloadurl, null));
@@ -73,17 +73,17 @@ namespace DownloadService
 
         public override string GetName()
         {
-            Match math;
+            Match match;
 
 
             // A null result and a failed match both fall back to the base name.
-            math = HttpBaseModel.GetTitle(MUri.AbsoluteUri, @"idx_(?<title>[\w]+).htm",
+            match = HttpBaseModel.GetTitle(MUri.AbsoluteUri, @"idx_(?<title>[\w]+).htm",
             Encoding.UTF8, null);
-            if (math != null)
+            if (match != null)
             {
-                if (math.Success)
+                if (match.Success)
                 {
-                    return math.Groups["title"].Value;
+                    return match.Groups["title"].Value;
                 }
             }
             return base.GetName();

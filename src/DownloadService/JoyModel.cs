@@ -95,10 +95,10 @@ namespace DownloadService
         {
             Match m = System.Text.RegularExpressions.Regex.Match(this.URL, "vid-(.*?).html");
 
-            var Type = "";
+            var vid = "";
 
             if (m.Success)
-                Type = m.Groups[1].Value;
+                vid = m.Groups[1].Value;
 
             Match title = HttpBaseModel.GetTitle(MUri.AbsoluteUri, "Title\">(.*?)</h3>", Encoding.UTF8, null);
 
@@ -106,8 +106,8 @@ namespace DownloadService
             if (title == null || !title.Success)
                 return base.GetName();
 
-            // If the URL has no "vid-" part, Type stays empty and the name ends with a bare dot.
-            return title.Groups[1].Value + "." + Type;
+            // If the URL has no "vid-" part, vid stays empty and the name ends with a bare dot.
+            return title.Groups[1].Value + "." + vid;
         }
     }
 }

@@ -25,18 +25,18 @@ namespace DownloadService
                 string text = "";
                 // The id is taken from the address first, and the page is fetched only when the
                 // address carries no vid, which saves one request.
-                Match math = Regex.Match(URL, @"vid=(?<value>[\w|\d]+)");
-                if (math.Success)
+                Match match = Regex.Match(URL, @"vid=(?<value>[\w|\d]+)");
+                if (match.Success)
                 {
-                    text = math.Groups["value"].Value;
+                    text = match.Groups["value"].Value;
                 }
                 else
                 {
                     string html = HttpBaseModel.GetText(URL);
-                    math = Regex.Match(html, @"vid=(?<value>[\w|\d]+)");
-                    if (math.Success)
+                    match = Regex.Match(html, @"vid=(?<value>[\w|\d]+)");
+                    if (match.Success)
                     {
-                        text = math.Groups["value"].Value;
+                        text = match.Groups["value"].Value;
                     }
                 }
                 // An empty id means neither the address nor the page held one, so control falls
@@ -46,10 +46,10 @@ namespace DownloadService
                     string path = string.Format("http://pm.video.qq.com/get_video_real.php?vid={0}", text);
                     string xml = HttpBaseModel.GetText(path);
                     // Only the first <url> element of the reply is used as the download address.
-                    math = Regex.Match(xml, @"<url>(?<value>[^<]+)");
-                    if (math.Success) //ok
+                    match = Regex.Match(xml, @"<url>(?<value>[^<]+)");
+                    if (match.Success) //ok
                     {
-                        downloadurl = math.Groups["value"].Value;
+                        downloadurl = match.Groups["value"].Value;
                         GetContentLength(downloadurl);
                         GetList.Clear();
                         GetList.Insert(new UDataClass(Length, downloadurl, null));
@@ -72,13 +72,13 @@ namespace DownloadService
         {
             // GetTitle can return null, so both a null and a failed match fall back to the base
             // name.
-            Match math = HttpBaseModel.GetTitle(MUri.AbsoluteUri, @"_(?<title>[\w]+).html",
+            Match match = HttpBaseModel.GetTitle(MUri.AbsoluteUri, @"_(?<title>[\w]+).html",
            Encoding.UTF8, null);
-            if (math != null)
+            if (match != null)
             {
-                if (math.Success)
+                if (match.Success)
                 {
-                    return math.Groups["title"].Value;
+                    return match.Groups["title"].Value;
                 }
             }
             return base.GetName();

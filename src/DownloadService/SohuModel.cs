@@ -21,16 +21,16 @@ namespace DownloadService
             {
                 //http://my.tv.sohu.com/u/vw/2332170
                 string source = HttpBaseModel.GetText(URL);
-                Match math = Regex.Match(source, "vid=\"(?<vid>[^\"]+)\"");
-                if (math.Success)
+                Match match = Regex.Match(source, "vid=\"(?<vid>[^\"]+)\"");
+                if (match.Success)
                 {
-                    string source1 = HttpBaseModel.GetText(string.Format(@"http://hot.vrs.sohu.com/vrs_flash.action?vid={0}&ver=31&ssl=1&geo=6&user=3276440819&passport=", math.Groups["vid"].Value), Encoding.UTF8);
+                    string source1 = HttpBaseModel.GetText(string.Format(@"http://hot.vrs.sohu.com/vrs_flash.action?vid={0}&ver=31&ssl=1&geo=6&user=3276440819&passport=", match.Groups["vid"].Value), Encoding.UTF8);
                     // Only ip becomes the download address. fiId must still be present and
                     // followed by a closing brace, or the whole match fails.
-                    math = Regex.Match(source1, "\"ip\":\"(?<ip>[^\"]+)\".*?\"fiId\":\"(?<fi>[^\"]+)\"\\}");
-                    if (math.Success)
+                    match = Regex.Match(source1, "\"ip\":\"(?<ip>[^\"]+)\".*?\"fiId\":\"(?<fi>[^\"]+)\"\\}");
+                    if (match.Success)
                     {
-                        downloadurl = math.Groups["ip"].Value;
+                        downloadurl = match.Groups["ip"].Value;
                         GetContentLength(downloadurl);
                         GetList.Clear();
                         GetList.Insert(new UDataClass(Length, downloadurl, null));
@@ -58,13 +58,13 @@ namespace DownloadService
         {
             // The title is the path segment that follows the one after u/vw/. Without it, the base
             // name is used.
-            Match math = HttpBaseModel.GetTitle(MUri.AbsoluteUri, @"u/vw/[^/]+/(?<title>[\w\d]+)",
+            Match match = HttpBaseModel.GetTitle(MUri.AbsoluteUri, @"u/vw/[^/]+/(?<title>[\w\d]+)",
                 Encoding.UTF8, null);
-            if (math != null)
+            if (match != null)
             {
-                if (math.Success)
+                if (match.Success)
                 {
-                    return math.Groups["title"].Value;
+                    return match.Groups["title"].Value;
                 }
             }
             return base.GetName();

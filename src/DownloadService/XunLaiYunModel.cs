@@ -90,39 +90,39 @@ namespace DownloadService
         /// Returns null whenever the link lacks both URL= and url= parts, the decode call yields
         /// null, or no address can be extracted.
         /// </summary>
-        private static String GetGvodUrl(Object i)
+        private static String GetGvodUrl(Object link)
         {
-            String url = (String)i;
-            Match r = Regex.Match(url, "URL=(.*)url=(.*)");
-            if (!r.Success)
+            String url = (String)link;
+            Match match = Regex.Match(url, "URL=(.*)url=(.*)");
+            if (!match.Success)
             {
                 return null;
             }
-            String t = (String)(r.Groups["1"].Value);
-            String x = HttpBaseModel.GetText("http://api.vod.xunlei.com/common/decode_xlvod?jsonp=parent.vod_decode&userid=0&url=" + t, Encoding.Default);
-            if (x == null)
+            String encoded = (String)(match.Groups["1"].Value);
+            String decoded = HttpBaseModel.GetText("http://api.vod.xunlei.com/common/decode_xlvod?jsonp=parent.vod_decode&userid=0&url=" + encoded, Encoding.Default);
+            if (decoded == null)
             {
                 return null;
             }
-            r = Regex.Match(x, "URL=(.*?)((&|%.{2}|MD5=|&time))");
-            if (!r.Success)
+            match = Regex.Match(decoded, "URL=(.*?)((&|%.{2}|MD5=|&time))");
+            if (!match.Success)
             {
                 return null;
             }
-            String o = (String)(r.Groups["1"].Value);
+            String address = (String)(match.Groups["1"].Value);
             // Without this marker the decoded match is the result. With it, the address is rebuilt
             // from the encoded part plus the original link's last path segment, leading '/'
             // included.
-            if (!o.Contains("c3VidGl0bGVkb3dubG9hZA"))
+            if (!address.Contains("c3VidGl0bGVkb3dubG9hZA"))
             {
-                return HttpUtility.UrlDecode(o);
+                return HttpUtility.UrlDecode(address);
             }
-            int ad = url.LastIndexOf('/');
-            if (ad == -1)
+            int slash = url.LastIndexOf('/');
+            if (slash == -1)
             {
                 return null;
             }
-            return "http://gvodparse.funshion.com/vod/playurl?url=" + t + url.Substring(ad);
+            return "http://gvodparse.funshion.com/vod/playurl?url=" + encoded + url.Substring(slash);
         }
 
         /// <summary>
@@ -131,34 +131,34 @@ namespace DownloadService
         /// </summary>
         public static String GetText(String url, String R, Encoding edg, String UserAgent = null)
         {
-            String r = "";
-            HttpWebRequest t = null;
-            HttpWebResponse i = null;
-            Stream o = null;
+            String text = "";
+            HttpWebRequest request = null;
+            HttpWebResponse response = null;
+            Stream stream = null;
             try
             {
                 {
-                    t = (HttpWebRequest)WebRequest.Create(url);
-                    if (R != null) t.Referer = R;
-                    if (!String.IsNullOrEmpty(UserAgent)) t.UserAgent = UserAgent;
-                    i = (HttpWebResponse)t.GetResponse();
-                    o = i.GetResponseStream();
-                    StreamReader x = new StreamReader(o, edg);
-                    r = x.ReadToEnd();
+                    request = (HttpWebRequest)WebRequest.Create(url);
+                    if (R != null) request.Referer = R;
+                    if (!String.IsNullOrEmpty(UserAgent)) request.UserAgent = UserAgent;
+                    response = (HttpWebResponse)request.GetResponse();
+                    stream = response.GetResponseStream();
+                    StreamReader reader = new StreamReader(stream, edg);
+                    text = reader.ReadToEnd();
                 }
             }
             catch (Exception)
             { }
             finally
             {
-                if (o != null)
-                    o.Close();
-                if (i != null)
-                    i.Close();
-                if (t != null)
-                    t.Abort();
+                if (stream != null)
+                    stream.Close();
+                if (response != null)
+                    response.Close();
+                if (request != null)
+                    request.Abort();
             }
-            return r;
+            return text;
         }
     }
 }

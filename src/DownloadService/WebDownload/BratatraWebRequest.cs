@@ -81,49 +81,49 @@ namespace DownloadService.WebDownload
         /// </summary>
         public void AddRange(long i, long x)
         {
-            StringBuilder f = new StringBuilder();
+            StringBuilder builder = new StringBuilder();
 
-            f.Append("Range:");
-            f.Append("bytes=");
-            f.Append(i);
-            f.Append("-");
+            builder.Append("Range:");
+            builder.Append("bytes=");
+            builder.Append(i);
+            builder.Append("-");
             if (x > i)
             {
-                f.Append(x);
+                builder.Append(x);
             }
-            f.Append("\r\n");
+            builder.Append("\r\n");
 
-            this._Range = f.ToString();
+            this._Range = builder.ToString();
         }
 
         static public BratatraWebRequest Create(string url)
         {
-            BratatraWebRequest i = new BratatraWebRequest();
+            BratatraWebRequest request = new BratatraWebRequest();
 
-            i.PathAndQuery = new Uri(url).PathAndQuery;
+            request.PathAndQuery = new Uri(url).PathAndQuery;
 
-            i.Host = new Uri(url).Host;
+            request.Host = new Uri(url).Host;
             // The port is added to Host only when it is not 80, so an https address on 443 still
             // gets ":443" in the host value.
             if (new Uri(url).Port != 80)
             {
-                i.Host = new Uri(url).Host + ":" + new Uri(url).Port;
+                request.Host = new Uri(url).Host + ":" + new Uri(url).Port;
             }
 
             // A dotted-quad literal is parsed directly and never goes to DNS. Any other host,
             // including an IPv6 literal, goes through urlGetServerIP.
             if (NewRegex(new Uri(url).Host))
             {
-                i._EndPoint = new IPEndPoint(IPAddress.Parse("" + new Uri(url).Host), new Uri(url).Port);
+                request._EndPoint = new IPEndPoint(IPAddress.Parse("" + new Uri(url).Host), new Uri(url).Port);
             }
             else
             {
                 // If the lookup fails, urlGetServerIP returns null, and the endpoint constructor
                 // then throws here.
-                i._EndPoint = new IPEndPoint(urlGetServerIP(new Uri(url).Host), new Uri(url).Port);
+                request._EndPoint = new IPEndPoint(urlGetServerIP(new Uri(url).Host), new Uri(url).Port);
             }
 
-            return i;
+            return request;
         }
 
         static public bool NewRegex(string stray)
