@@ -39,7 +39,7 @@ namespace AnalysisBT
                 // Each entry is a string key followed by one value of any bencoded type.
                 var key = BString.Decode(inputStream);
 
-                var value = (IBencodingType)BencodingUtils.DecodeNext(inputStream);
+                var value = BencodingUtils.DecodeNext(inputStream);
 
                 // The indexer is used rather than Add, so a repeated key keeps its last value
                 // instead of throwing; a null decoded value still throws here.

@@ -38,9 +38,7 @@ namespace AnalysisBT
 				lengthStr += c;
 			int length = int.Parse(lengthStr);
 
-			byte[] result;
-
-				result = ReadBytesInChunks(inputStream, length);
+			byte[] result = ReadBytesInChunks(inputStream, length);
 			return new BString(encoding.GetString(result), encoding);
 		}
 

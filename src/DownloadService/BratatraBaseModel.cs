@@ -50,9 +50,9 @@ public class BratatraBaseModel : IDownloadModel
 	}
 	 public virtual void GetContentLength(string nurl) 
 	 { 
-			Request =(BratatraWebRequest) BratatraWebRequest.Create(nurl); 
+			Request = BratatraWebRequest.Create(nurl); 
 			this.Request.ReadWriteTimeout = 1000;
-			this.Response = (BratatraWebResponse)this.Request.GetResponse(); 	 
+			this.Response = this.Request.GetResponse(); 	 
 			// Convert.ToInt64 reads the header as a plain number: a missing header gives 0.
 			this.Length = Convert.ToInt64(this.Response.Header["Content-Length"]);
 	 } 
@@ -60,14 +60,14 @@ public class BratatraBaseModel : IDownloadModel
 	 {get;protected set;}
 	 public virtual Stream GetResponseStream(long from, long to)
 	 {
-		 this.Request = (BratatraWebRequest)BratatraWebRequest.Create(this.downloadurl); 
+		 this.Request = BratatraWebRequest.Create(this.downloadurl); 
 		 this.Request.ReadWriteTimeout = 1000;
 		 // A start of 0 sends no Range header, so the whole file is requested and to is ignored.
 		 if (from > 0)
 		 { 
 			 this.Request.AddRange(from, to);
 		 }
-		 this.Response = (BratatraWebResponse)this.Request.GetResponse(); 
+		 this.Response = this.Request.GetResponse(); 
 		 return  this.Response.GetResponseStream();
 	 }
 	 public virtual void Abort()

@@ -71,8 +71,7 @@ namespace DownloadService
                 string title = m.Groups[1].Value;
                 // With no dash, index is -1 and the whole title is returned.
                 int index = title.LastIndexOf("-");
-                string _title = title.Substring(index + 1);
-                return _title;
+                return title.Substring(index + 1);
             }
             return base.GetName();
         }

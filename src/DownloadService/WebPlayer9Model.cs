@@ -24,10 +24,10 @@ namespace DownloadService
             try
             {
 
-                Request = (WebDownload.BratatraWebRequest)WebDownload.BratatraWebRequest.Create(URL);
+                Request = WebDownload.BratatraWebRequest.Create(URL);
                 Request.Referer = this.userId;
                 Request.UserAgent = WebDownload.BratatraWebRequest.DefaultUserAgent;
-                Response = (WebDownload.BratatraWebResponse)Request.GetResponse();
+                Response = Request.GetResponse();
                 // Content-Length must parse as a number; any failure is swallowed and
                 // Initialization returns false.
                 this.Length = Convert.ToInt64(Response.Header["Content-Length"]);
@@ -63,7 +63,7 @@ namespace DownloadService
         {
             // The address before the '|' referer suffix is used as a format string with the start
             // offset as {0}; the range header below still starts at 0.
-            Request = (WebDownload.BratatraWebRequest)WebDownload.BratatraWebRequest.Create(string.Format(downloadurl.Split('|')[0].Trim(), from));
+            Request = WebDownload.BratatraWebRequest.Create(string.Format(downloadurl.Split('|')[0].Trim(), from));
            
             Request.Method = "GET";
             Request.Accept = "*/*";
@@ -72,7 +72,7 @@ namespace DownloadService
             Request.Headers.Add("Pragma: no-cache");
             // Asks for bytes 0 through to inclusive, e.g. to = 1023 gives the first 1024 bytes.
             Request.Headers.Add(string.Format("Range: bytes=0-{0}", to));
-            Response = (WebDownload.BratatraWebResponse)Request.GetResponse();
+            Response = Request.GetResponse();
       
             return Response.GetResponseStream();
 

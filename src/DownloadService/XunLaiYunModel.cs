@@ -26,7 +26,7 @@ namespace DownloadService
                 String url = null;
                 if (mode == Downloadmode.gvod)
                 {
-                    url = (String)GetGvodUrl(URL);
+                    url = GetGvodUrl(URL);
                     if(url == null)
                     {
                         return false;
@@ -39,13 +39,13 @@ namespace DownloadService
                 // The link is URL-encoded so it travels as a single query parameter, even when it
                 // holds its own '?' or '&'.
                 String text = GetText("http://api.vod.xunlei.com/req_get_method_vod?url=" + HttpUtility.UrlEncode(url), null, Encoding.UTF8);
-                var sub = (String)null;
+                String sub = null;
                 Match match = Regex.Match(text, "subtitle_url\":\"([^\"]*)");
                 if (match.Success)
                 {
                     // One subtitle is fetched per link and shared by every quality variant added
                     // below.
-                    sub = (String)subtitle.GetSubtitle(match.Groups["1"].Value, Encoding.UTF8);
+                    sub = subtitle.GetSubtitle(match.Groups["1"].Value, Encoding.UTF8);
                 }
                 MatchCollection matches = Regex.Matches(text, "definition\":(\\d+).*?playurl\":\"([^\"]*)");
                 if (matches.Count > 0)
@@ -53,18 +53,16 @@ namespace DownloadService
                     GetList.Clear();
                     foreach(Match item in matches)
                     {
-                        String d = null;
-                        Int64 f = 0;
-                        d = (String)(item.Groups["2"].Value);
+                        String playUrl = item.Groups["2"].Value;
                         // A non-numeric capture makes Convert throw, which the outer catch turns
                         // into a false result.
-                        f = Convert.ToInt64((String)(item.Groups["1"].Value));
-                        GetList.Insert(new UDataClass(f, d, sub));
+                        Int64 definition = Convert.ToInt64(item.Groups["1"].Value);
+                        GetList.Insert(new UDataClass(definition, playUrl, sub));
                     }
                     // Sorting must come before indexing, so SelectClearList picks by UDataClass
                     // ordering. An out-of-range index throws and also ends in false.
                     GetList.Sort();
-                    downloadurl = (String)(GetList[SelectClearList].Url);
+                    downloadurl = GetList[SelectClearList].Url;
                     // This request follows redirects; ResponseUri then holds the final address,
                     // which replaces the listed one.
                     GetContentLength(downloadurl);
@@ -98,7 +96,7 @@ namespace DownloadService
             {
                 return null;
             }
-            String encoded = (String)(match.Groups["1"].Value);
+            String encoded = match.Groups["1"].Value;
             String decoded = HttpBaseModel.GetText("http://api.vod.xunlei.com/common/decode_xlvod?jsonp=parent.vod_decode&userid=0&url=" + encoded, Encoding.Default);
             if (decoded == null)
             {
@@ -109,7 +107,7 @@ namespace DownloadService
             {
                 return null;
             }
-            String address = (String)(match.Groups["1"].Value);
+            String address = match.Groups["1"].Value;
             // Without this marker the decoded match is the result. With it, the address is rebuilt
             // from the encoded part plus the original link's last path segment, leading '/'
             // included.

@@ -21,14 +21,14 @@ namespace DownloadService
 		//读取数据流 
 		public override Stream GetResponseStream(long from, long to)
 		{ 
-			this.Request = (BratatraWebRequest)BratatraWebRequest.Create(downloadurl); 
+			this.Request = BratatraWebRequest.Create(downloadurl); 
 			// The offline download service expects its own referer on every part request.
 			this.Request.Referer = "http://lixian.vip.xunlei.com";
 			if (from > 0)
 			{
 				this.Request.AddRange(from, to);
 			}
-			this.Response = (BratatraWebResponse)this.Request.GetResponse(); 
+			this.Response = this.Request.GetResponse(); 
 			return  this.Response.GetResponseStream(); 
 		} 
 	} 
