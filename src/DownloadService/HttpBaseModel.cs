@@ -231,7 +231,7 @@ namespace DownloadService
             try
             {
                 request = WebRequest.Create(url) as HttpWebRequest;
-                request.Timeout = 0x7d0;
+                request.Timeout = 2000;
                 request.Proxy = null;
                 response = request.GetResponse() as HttpWebResponse;
                 responseStream = response.GetResponseStream();
@@ -284,7 +284,7 @@ namespace DownloadService
         public virtual Stream GetResponseStream(long from, long to)
         {
             this.Request = WebRequest.Create(this.downloadurl) as HttpWebRequest;
-            this.Request.Timeout = 0x3e8;
+            this.Request.Timeout = 1000;
             this.Request.Proxy = null;
             // A start of zero sends no Range header, so the server returns the whole body.
             if (from > 0L)
