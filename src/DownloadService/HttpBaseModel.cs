@@ -67,14 +67,14 @@ namespace DownloadService
         /// </summary>
         public static void AddRange(HttpWebRequest Request, long from, long to)
         {
-            string t = "";
+            string end = "";
             if (to != 0L)
             {
-                t = to.ToString();
+                end = to.ToString();
             }
             if (addRangeMethod != null)
             {
-                addRangeMethod.Invoke(Request, new object[] { "bytes", from.ToString(), t });
+                addRangeMethod.Invoke(Request, new object[] { "bytes", from.ToString(), end });
             }
         }
 

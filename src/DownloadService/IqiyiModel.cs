@@ -16,16 +16,16 @@ namespace DownloadService
             string tvId = "";
             string vid = "";
             bool found = false;
-            var r = HttpBaseModel.GetText(URL, Encoding.UTF8);
+            var text = HttpBaseModel.GetText(URL, Encoding.UTF8);
             // The page must carry both a numeric tvId and a word-character vid, and both are
             // needed for the info request.
-            Match match = Regex.Match(r, @"""tvId""\s*:\s*(\d+)");
+            Match match = Regex.Match(text, @"""tvId""\s*:\s*(\d+)");
             if (match.Success)
             {
                 tvId = match.Groups[1].Value;
                 found = true;
             }
-            match = Regex.Match(r, @"""vid""\s*:\s*""(\w+)""");
+            match = Regex.Match(text, @"""vid""\s*:\s*""(\w+)""");
             if (match.Success)
             {
                 vid = match.Groups[1].Value;
@@ -41,13 +41,13 @@ namespace DownloadService
             }
             try
             {
-                r = HttpBaseModel.GetText(string.Format("http://cache.video.qiyi.com/jp/vi/{0}/{1}/?callback=writeCallback", tvId, vid), Encoding.UTF8);
-                if (string.IsNullOrEmpty(r))
+                text = HttpBaseModel.GetText(string.Format("http://cache.video.qiyi.com/jp/vi/{0}/{1}/?callback=writeCallback", tvId, vid), Encoding.UTF8);
+                if (string.IsNullOrEmpty(text))
                 {
                     return false;
                 }
                 // The capture stops at the closing quote, so later fields are not taken in.
-                match = Regex.Match(r, @"""mp4"":""([^""]+)"",");
+                match = Regex.Match(text, @"""mp4"":""([^""]+)"",");
                 if (!match.Success)
                 {
                     return false;

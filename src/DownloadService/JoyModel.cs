@@ -35,22 +35,22 @@ namespace DownloadService
 
                     xmldocument.Load(xml);
 
-                    var t = xmldocument.GetElementsByTagName("BAT");
+                    var batNodes = xmldocument.GetElementsByTagName("BAT");
 
 
                     GetList.Clear();
-                    foreach (XmlNode n in t)
+                    foreach (XmlNode bat in batNodes)
                     {
-                        var bName = n.InnerText;
+                        var bName = bat.InnerText;
                         // Every FLV element in the document is taken for each BAT element, so each
                         // BAT text becomes a prefix on every segment URL.
-                        var r = xmldocument.GetElementsByTagName("FLV");
+                        var flvNodes = xmldocument.GetElementsByTagName("FLV");
 
-                        foreach (XmlNode m2 in r)
+                        foreach (XmlNode flv in flvNodes)
                         {
-                            var udata = new UDataClass(Convert.ToInt64(m2.Attributes["LEN"].Value), bName + m2.InnerText, null);
+                            var udata = new UDataClass(Convert.ToInt64(flv.Attributes["LEN"].Value), bName + flv.InnerText, null);
 
-                            udata.Remark = m2.Attributes["JD"].Value;
+                            udata.Remark = flv.Attributes["JD"].Value;
                             this.GetList.Insert(udata);
                         }
                     }
